@@ -34,7 +34,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
         static BatteryReportProviderTests()
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH",
-                Path.Combine(Path.GetTempPath(), "battery-tests-registry-" + Guid.NewGuid()));
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "registry"));
             var stubs = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(stubs.FullName, "stubs", "powercfg")))
             {
