@@ -92,6 +92,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
             Assert.Equal("Better Performance", collected.ActiveOverlayDcPowerScheme);
             Assert.Equal(12, collected.SupportedSleepStates);
             Assert.Equal("Balanced", collected.ActivePowerScheme);
+            File.Open(Path.Combine(this._folder, "BatteryReport.xml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]
@@ -124,6 +125,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
 
             Assert.Equal(enrolled, Run().Count == 1);
             Assert.Equal(!enrolled, Events().Any(e => e.InstanceId == (long)WindowsEventCodes.TenantNotEnrolled));
+            Assert.Equal(enrolled, File.Exists(Path.Combine(this._folder, "BatteryReport.xml")));
         }
 
         [Theory]
@@ -163,6 +165,17 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
 
             Assert.Empty(Run());
             Assert.Contains(Events(), e => e.Message == "Handling fallback mechanishm");
+
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", this._folder);
+            try
+            {
+                Assert.Empty(Run());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
         }
 
         [Fact]

@@ -23,8 +23,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryReport
 
 
         /// <summary>
-        /// A failed tenant or OS check sets the result to false but does not stop the steps after
-        /// it.
+        /// A failed tenant check stops here; a failed OS check sets the result to false but does not
+        /// stop the steps after it.
         /// </summary>
         public bool ExtractBatteryData(out BatteryReportDataClass batteryReportDataclass)
         {
@@ -38,7 +38,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryReport
                 {
                     this._log.Error("The tenant is not enrolled for data collection for Battery Report Provider. ");
                     this._eventLog?.LogWindowsEventInformation("The tenant is not enrolled for data collection for Battery Report Provider. ", WindowsEventCodes.TenantNotEnrolled);
-                    dataCollected = false;
+                    return dataCollected = false;
                 }
 
                 if (!CheckOperatingSystem())
@@ -71,6 +71,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryReport
                     this._log?.Info("This device has no battery. ");
                     this._eventLog?.LogWindowsEventInformation("Device is without battery", WindowsEventCodes.BatteryReportGenericException);
                     return dataCollected = false;
+                }
+                else
+                {
+                    dataCollected = false;
                 }
 
                 
@@ -140,6 +144,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryReport
             // The next ActiveRuntime in the document is stored as life at full charge capacity.
             var dcActiveRuntime = GetXmlElementValue(ref xmlReader, "ActiveRuntime");
             batteryReportDataclass.BatteryLifeAtFullChargeCapacity = PowerCfgHelperExtention.ConvertTimeFromPtToHHmmSS(this, this._log, dcActiveRuntime);
+            xmlReader.Dispose();
 
         }
 
