@@ -138,12 +138,12 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryReport
                 
             batteryReportDataclass.CycleCount = GetXmlElementValue(ref xmlReader, "CycleCount");
             // The first ActiveRuntime after CycleCount is stored as life at design capacity.
-            var acActiveRuntime = GetXmlElementValue(ref xmlReader, "ActiveRuntime");
-            batteryReportDataclass.BatteryLifeAtDesignCapacity = PowerCfgHelperExtention.ConvertTimeFromPtToHHmmSS(this, this._log, acActiveRuntime);
+            var designCapacityActiveRuntime = GetXmlElementValue(ref xmlReader, "ActiveRuntime");
+            batteryReportDataclass.BatteryLifeAtDesignCapacity = PowerCfgHelperExtention.ConvertTimeFromPtToHHmmSS(this, this._log, designCapacityActiveRuntime);
 
             // The next ActiveRuntime in the document is stored as life at full charge capacity.
-            var dcActiveRuntime = GetXmlElementValue(ref xmlReader, "ActiveRuntime");
-            batteryReportDataclass.BatteryLifeAtFullChargeCapacity = PowerCfgHelperExtention.ConvertTimeFromPtToHHmmSS(this, this._log, dcActiveRuntime);
+            var fullChargeCapacityActiveRuntime = GetXmlElementValue(ref xmlReader, "ActiveRuntime");
+            batteryReportDataclass.BatteryLifeAtFullChargeCapacity = PowerCfgHelperExtention.ConvertTimeFromPtToHHmmSS(this, this._log, fullChargeCapacityActiveRuntime);
             xmlReader.Dispose();
 
         }
