@@ -18,7 +18,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryReport
 
         private static readonly ILog LOG = LogManager.GetLogger(typeof(BatteryReportProvider));
 
-        #region Overrides of ProviderBase
+        #region Overrides of Provider
 
         /// <summary>
         /// Any exception is logged and reported as a Windows event rather than rethrown, so one
